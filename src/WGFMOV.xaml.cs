@@ -17,9 +17,6 @@ using System.ComponentModel;
 
 
 using Labs.Filtering;
-using MappingObject.Helpers;
-using MappingObject.StructureHelpers;
-using MappingObject.Utility;
 using System.Diagnostics;
 using ExcelX.ExcelLib;
 
@@ -67,6 +64,8 @@ namespace WPFExcelReport
         ExcelAgent m_exAgent;
 
         DataTable tableUI;
+
+        DatePicker dateChooser;
 
         /// <summary>
         /// The constructor sets only the title. Database access and the criteria row come from

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 
-using MappingObject.Utility;
-using MappingObject.StructureHelpers;
-using MappingObject.Helpers;
 
 using ReflectionStudio.Core.Events;
 using System.Data.OracleClient;
