@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OracleClient;
 using System.Linq;
 using System.Text;
-using WPFExcelReport;
 
 namespace WPFExcelReport.Tests
 {
