@@ -64,15 +64,15 @@ namespace ExcelX.ExcelLib
             workbook.SetSelectedTab(index);
         }
 
-        private ICell Cell(int row, int column)
+        private IRow Row(int row)
         {
-            IRow line = sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1);
-            return line.GetCell(column - 1) ?? line.CreateCell(column - 1);
+            return sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1);
         }
 
         public void SetCellValue(int row, int column, string value, bool unused)
         {
-            Cell(row, column).SetCellValue(value);
+            IRow line = Row(row);
+            (line.GetCell(column - 1) ?? line.CreateCell(column - 1)).SetCellValue(value);
         }
 
         public object GetCellValue(int row, int column)
@@ -104,7 +104,7 @@ namespace ExcelX.ExcelLib
         {
             for (int row = startRow; row <= endRow; row++)
             {
-                (sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1)).ZeroHeight = true;
+                Row(row).ZeroHeight = true;
             }
         }
 
