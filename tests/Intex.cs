@@ -43,10 +43,10 @@ namespace WPFExcelReport.Tests
 
         /// <summary>A movement in FABRIC_INCOME_DAILY or FABRIC_INCOME_DAILY_M.</summary>
         public static void Receipt(string table, string date, string hour, string type, string article, string finish,
-            string code, string batch, string order, long pieces, decimal? yards, string factory = "一厂")
+            string code, string batch, string order, long pieces, decimal? yards)
         {
             Run("INSERT INTO " + table + " VALUES (:P0, :P1, :P2, :P3, :P4, :P5, :P6, :P7, :P8, '', :P9, :P10)",
-                date, hour, AsOracle(factory), type, AsOracle(finish), article, code, AsOracle(batch), order, pieces, yards);
+                date, hour, AsOracle("一厂"), type, AsOracle(finish), article, code, AsOracle(batch), order, pieces, yards);
         }
 
         public static void Colour(string finish, string description)
