@@ -28,8 +28,9 @@ namespace WPFExcelReport
         public int ThreadCount = 0;
         private string OrderNum;
         /// <summary>
-        /// This table is built only by the parameterless constructor. Each GetRawData variant
-        /// clears it and refills it, so results from one call never carry into the next.
+        /// This table is built by the parameterless constructor, and the constructor with the
+        /// parameter dictionary takes it from one. Each GetRawData variant clears it and refills
+        /// it, so results from one call never carry into the next.
         /// </summary>
         private DataTable tbWGSummary;
 
@@ -49,6 +50,8 @@ namespace WPFExcelReport
         public WGFMOVData(Dictionary<string, object> DicGlobalPara)
             : base(DicGlobalPara)
         {
+            BuildTrisList();
+            tbWGSummary = new WGFMOVData().tbWGSummary;
         }
 
 

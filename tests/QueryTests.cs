@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data;
+using System.Data.OracleClient;
 using System.Linq;
 using ReflectionStudio.Core.Database;
 using Xunit;
@@ -24,6 +26,13 @@ namespace WPFExcelReport.Tests
             Assert.Equal(new[] { "大红", "大红" }, Column(result, "WBBEW", "COLORDES"));
             DataRow total = Assert.Single(result.Tables["WGFSUM"].Rows.Cast<DataRow>());
             Assert.Equal(new object[] { "一厂", "QA1", "QF1", "大红", "批1", 150.5, 8 }, total.ItemArray);
+
+            // Built as GenerateReport builds it, with the parameter dictionary.
+            Dictionary<string, object> dicParamater = Parameters();
+            WGFMOVData exportData = new WGFMOVData(dicParamater);
+            exportData.OracleDB = (OracleConnection)dicParamater["OracleDB"];
+            exportData.proxy = (IntexReptServBLClient)dicParamater["proxy"];
+            Assert.Equal(new[] { "8" }, Column(exportData.BuildWBBST(Criteria("20310101", "20310101")), "WGFSUM", "PCNUM"));
         }
 
         [Fact]
