@@ -143,25 +143,25 @@ namespace WPFExcelReport
                 // dwUI comes from NewRow and is never added to tableUI. Only its field values are
                 // used, as a parameter row for BuildWBBST.
                 dwUI.Delete();
-                string strBYear = this.txtBYEAR.Text.ToString();
+                string strBYear = this.txtBYEAR.Text;
                 // Pads to two digits: "3" becomes "03". Input longer than two characters keeps
                 // only its last two, so "123" becomes "23".
-                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text.ToString(), 2);
-                string strBDay = m_Data.Right("00" + this.txtBDAY.Text.ToString(), 2);
+                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text, 2);
+                string strBDay = m_Data.Right("00" + this.txtBDAY.Text, 2);
 
                              
-                string strEYear = this.txtEYEAR.Text.ToString();
-                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text.ToString(), 2);
-                string strEDay = m_Data.Right("00" + this.txtEDAY.Text.ToString(), 2);
+                string strEYear = this.txtEYEAR.Text;
+                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text, 2);
+                string strEDay = m_Data.Right("00" + this.txtEDAY.Text, 2);
 
-                string strBatch = this.txtBATCH.Text.ToString().Trim();
-                string strArticle = this.txtARTICLE.Text.ToString().Trim();
+                string strBatch = this.txtBATCH.Text.Trim();
+                string strArticle = this.txtARTICLE.Text.Trim();
                 // d1 and d2 repeat the padding already done, with the same result: year 2024,
                 // month "3", day "7" gives "20240307".
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
-                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
+                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
+                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 
                 dwUI["BATCH"] = strBatch;
                 dwUI["ARTICLE"] = strArticle;
@@ -181,8 +181,8 @@ namespace WPFExcelReport
                     
                     // Both grids bind to tables by name; if the result lacks WBBEW or WGFSUM, the
                     // grid gets a null context and shows nothing.
-                    this.MasterDg.DataContext = (DataTable)this.setUI.Tables["WBBEW"];
-                    this.SUMDataGrid.DataContext = (DataTable)this.setUI.Tables["WGFSUM"];
+                    this.MasterDg.DataContext = this.setUI.Tables["WBBEW"];
+                    this.SUMDataGrid.DataContext = this.setUI.Tables["WGFSUM"];
 
                 }
             }
@@ -289,7 +289,7 @@ namespace WPFExcelReport
             using (LongOperation document = new LongOperation(this, "读取符合条件的记录"))
             {
                 m_DataX = new WGFMOVData(dicParamater);
-                (m_DataX.exAgent._app as Microsoft.Office.Interop.Excel._Application).Visible =false;
+                m_DataX.exAgent._app.Visible =false;
                 m_DataX.OracleDB = OracleDB;
                 m_DataX.proxy = proxy;
                 m_rpt = new WGFMOVReport(dicParamater);
@@ -334,21 +334,21 @@ namespace WPFExcelReport
                 this.setUI.Clear();
                 setUI.AcceptChanges();
                 dwUI.Delete();
-                string strBYear = this.txtBYEAR.Text.ToString();
-                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text.ToString(), 2);
-                string strBDay = m_Data.Right("00" + this.txtBDAY.Text.ToString(), 2);
+                string strBYear = this.txtBYEAR.Text;
+                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text, 2);
+                string strBDay = m_Data.Right("00" + this.txtBDAY.Text, 2);
 
 
-                string strEYear = this.txtEYEAR.Text.ToString();
-                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text.ToString(), 2);
-                string strEDay = m_Data.Right("00" + this.txtEDAY.Text.ToString(), 2);
+                string strEYear = this.txtEYEAR.Text;
+                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text, 2);
+                string strEDay = m_Data.Right("00" + this.txtEDAY.Text, 2);
 
-                string strBatch = this.txtBATCH.Text.ToString().Trim();
-                string strArticle = this.txtARTICLE.Text.ToString().Trim();
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
-                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
+                string strBatch = this.txtBATCH.Text.Trim();
+                string strArticle = this.txtARTICLE.Text.Trim();
+                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
+                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 
                 dwUI["BATCH"] = strBatch;
                 dwUI["ARTICLE"] = strArticle;
@@ -363,9 +363,9 @@ namespace WPFExcelReport
                     setUI.Merge(setResult);
 
                     totalrecord = this.setUI.ABPOS.Rows.Count;
-                    this.MasterDg.DataContext = (DataTable)this.setUI.Tables["WBBEW"];
+                    this.MasterDg.DataContext = this.setUI.Tables["WBBEW"];
 
-                    this.SUMDataGrid.DataContext = (DataTable)this.setUI.Tables["WGFSUM"];
+                    this.SUMDataGrid.DataContext = this.setUI.Tables["WGFSUM"];
 
                 }
             }
@@ -384,21 +384,21 @@ namespace WPFExcelReport
                 this.setUI.Clear();
                 setUI.AcceptChanges();
                 dwUI.Delete();
-                string strBYear = this.txtBYEAR.Text.ToString();
-                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text.ToString(), 2);
-                string strBDay = m_Data.Right("00" + this.txtBDAY.Text.ToString(), 2);
+                string strBYear = this.txtBYEAR.Text;
+                string strBMon = m_Data.Right("00" + this.txtBMONTH.Text, 2);
+                string strBDay = m_Data.Right("00" + this.txtBDAY.Text, 2);
 
 
-                string strEYear = this.txtEYEAR.Text.ToString();
-                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text.ToString(), 2);
-                string strEDay = m_Data.Right("00" + this.txtEDAY.Text.ToString(), 2);
+                string strEYear = this.txtEYEAR.Text;
+                string strEMon = m_Data.Right("00" + this.txtEMONTH.Text, 2);
+                string strEDay = m_Data.Right("00" + this.txtEDAY.Text, 2);
 
-                string strBatch = this.txtBATCH.Text.ToString().Trim();
-                string strArticle = this.txtARTICLE.Text.ToString().Trim();
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
-                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay.ToString(), 2);
-                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay.ToString(), 2);
+                string strBatch = this.txtBATCH.Text.Trim();
+                string strArticle = this.txtARTICLE.Text.Trim();
+                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
+                dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
+                dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 
                 dwUI["BATCH"] = strBatch;
                 dwUI["ARTICLE"] = strArticle;
@@ -413,9 +413,9 @@ namespace WPFExcelReport
                     setUI.Merge(setResult);
 
                     totalrecord = this.setUI.ABPOS.Rows.Count;
-                    this.MasterDg.DataContext = (DataTable)this.setUI.Tables["WBBEW"];
+                    this.MasterDg.DataContext = this.setUI.Tables["WBBEW"];
 
-                    this.SUMDataGrid.DataContext = (DataTable)this.setUI.Tables["WGFSUM"];
+                    this.SUMDataGrid.DataContext = this.setUI.Tables["WGFSUM"];
 
                 }
             }

@@ -225,7 +225,7 @@ namespace WPFExcelReport
                             // The grouping key is factory, article, batch and finish. COLORDES is
                             // not part of the key, so a group keeps the colour text of its first
                             // row.
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Cast<WGSummary>().Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
@@ -368,7 +368,7 @@ namespace WPFExcelReport
                             double Z_WBEWMTR = Convert.ToDouble(dwWBBEW["WBEWMTR"].ToString());
 
 
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Cast<WGSummary>().Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
@@ -519,7 +519,7 @@ namespace WPFExcelReport
                             double Z_WBEWMTR = Convert.ToDouble(dwWBBEW["WBEWMTR"].ToString());
 
 
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Cast<WGSummary>().Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
