@@ -156,10 +156,8 @@ namespace WPFExcelReport
 
                 string strBatch = this.txtBATCH.Text.Trim();
                 string strArticle = this.txtARTICLE.Text.Trim();
-                // d1 and d2 repeat the padding already done, with the same result: year 2024,
+                // The dates repeat the padding already done, with the same result: year 2024,
                 // month "3", day "7" gives "20240307".
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
                 dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
                 dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 
@@ -284,8 +282,6 @@ namespace WPFExcelReport
         /// </summary>
         public void GenerateReport(string PrintType)
         {
-            Process[] vProcesses = Process.GetProcessesByName("EXCEL");
-
             using (LongOperation document = new LongOperation(this, "读取符合条件的记录"))
             {
                 m_DataX = new WGFMOVData(dicParamater);
@@ -305,7 +301,6 @@ namespace WPFExcelReport
 
         private void txt_KeyDown(object sender, KeyEventArgs e)
         {
-            TextBox txtbox = (sender as TextBox);
         }
 
         /// <summary>
@@ -345,8 +340,6 @@ namespace WPFExcelReport
 
                 string strBatch = this.txtBATCH.Text.Trim();
                 string strArticle = this.txtARTICLE.Text.Trim();
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
                 dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
                 dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 
@@ -395,8 +388,6 @@ namespace WPFExcelReport
 
                 string strBatch = this.txtBATCH.Text.Trim();
                 string strArticle = this.txtARTICLE.Text.Trim();
-                string d1 = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
-                string d2 = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
                 dwUI["WBSRTDATE"] = strBYear + m_Data.Right("00" + strBMon, 2) + m_Data.Right("00" + strBDay, 2);
                 dwUI["WBENTDATE"] = strEYear + m_Data.Right("00" + strEMon, 2) + m_Data.Right("00" + strEDay, 2);
 

@@ -135,11 +135,7 @@ namespace WPFExcelReport
         {
             DataSet dsReturn = new DataSet();
             DataSet dsWBBEW = new DataSet();
-            DataSet dsBase = new DataSet();
-            DataSet dsTemp = new DataSet();
             DataTable dtWBBEW = null;
-
-            string strSortCol = null;
 
             // The dates are bound as NVarChar and compared with WBEWBUCHDAT as text. The UI must
             // supply them in a format whose text order matches date order.
@@ -168,8 +164,6 @@ namespace WPFExcelReport
 
                     string StrValue = "";
                     string strColumnName = "";
-                    string asciiStr = "";
-                    string StrScanfArticle = ""; //布票的品名和颜色
 
                     WGSummary wgsum;
 
@@ -229,10 +223,9 @@ namespace WPFExcelReport
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
-                                WGSummary wgsum2 = wgsum1;
-                                wgsum = wgsum2;
+                                wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;
-                                wgsum2.WBEWMTR += Z_WBEWMTR;
+                                wgsum.WBEWMTR += Z_WBEWMTR;
                             }
                             // No existing group matched, so a new group starts with this row's
                             // pieces and yards.
@@ -257,9 +250,8 @@ namespace WPFExcelReport
                     DataRow dw = null;
                     tbWGSummary.Clear();
 
-                    foreach (WGSummary wgs in ListWGSummary)
+                    foreach (WGSummary wgsum2 in ListWGSummary)
                     {
-                        WGSummary wgsum2 = wgs;
                         dw = tbWGSummary.NewRow();
                         dw["FACTORY"] = wgsum2.FACTORY;
                         dw["ARTICLE"] = wgsum2.ARTICLE;
@@ -296,11 +288,7 @@ namespace WPFExcelReport
         {
             DataSet dsReturn = new DataSet();
             DataSet dsWBBEW = new DataSet();
-            DataSet dsBase = new DataSet();
-            DataSet dsTemp = new DataSet();
             DataTable dtWBBEW = null;
-
-            string strSortCol = null;
 
             string StrBeginDate = dwABPOS["WBSRTDATE"].ToString().Trim();
             string StrEndDate = dwABPOS["WBENTDATE"].ToString().Trim();
@@ -326,8 +314,6 @@ namespace WPFExcelReport
 
                     string StrValue = "";
                     string strColumnName = "";
-                    string asciiStr = "";
-                    string StrScanfArticle = ""; //布票的品名和颜色
 
                     WGSummary wgsum;
 
@@ -372,10 +358,9 @@ namespace WPFExcelReport
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
-                                WGSummary wgsum2 = wgsum1;
-                                wgsum = wgsum2;
+                                wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;
-                                wgsum2.WBEWMTR += Z_WBEWMTR;
+                                wgsum.WBEWMTR += Z_WBEWMTR;
                             }
                             if (wgsum == null)
                             {
@@ -394,9 +379,8 @@ namespace WPFExcelReport
                     DataRow dw = null;
                     tbWGSummary.Clear();
 
-                    foreach (WGSummary wgs in ListWGSummary)
+                    foreach (WGSummary wgsum2 in ListWGSummary)
                     {
-                        WGSummary wgsum2 = wgs;
                         dw = tbWGSummary.NewRow();
                         dw["FACTORY"] = wgsum2.FACTORY;
                         dw["ARTICLE"] = wgsum2.ARTICLE;
@@ -430,11 +414,7 @@ namespace WPFExcelReport
         {
             DataSet dsReturn = new DataSet();
             DataSet dsWBBEW = new DataSet();
-            DataSet dsBase = new DataSet();
-            DataSet dsTemp = new DataSet();
             DataTable dtWBBEW = null;
-
-            string strSortCol = null;
 
             string StrBeginDate = dwABPOS["WBSRTDATE"].ToString().Trim();
             string StrEndDate = dwABPOS["WBENTDATE"].ToString().Trim();
@@ -477,8 +457,6 @@ namespace WPFExcelReport
 
                     string StrValue = "";
                     string strColumnName = "";
-                    string asciiStr = "";
-                    string StrScanfArticle = ""; //布票的品名和颜色
 
                     WGSummary wgsum;
 
@@ -523,10 +501,9 @@ namespace WPFExcelReport
                             wgsum = null;
                             foreach (var wgsum1 in QxyAddress)
                             {
-                                WGSummary wgsum2 = wgsum1;
-                                wgsum = wgsum2;
+                                wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;
-                                wgsum2.WBEWMTR += Z_WBEWMTR;
+                                wgsum.WBEWMTR += Z_WBEWMTR;
                             }
                             if (wgsum == null)
                             {
@@ -545,9 +522,8 @@ namespace WPFExcelReport
                     DataRow dw = null;
                     tbWGSummary.Clear();
 
-                    foreach (WGSummary wgs in ListWGSummary)
+                    foreach (WGSummary wgsum2 in ListWGSummary)
                     {
-                        WGSummary wgsum2 = wgs;
                         dw = tbWGSummary.NewRow();
                         dw["FACTORY"] = wgsum2.FACTORY;
                         dw["ARTICLE"] = wgsum2.ARTICLE;
@@ -677,7 +653,6 @@ namespace WPFExcelReport
         /// <returns></returns>
         public DataSet BuildWBBST(DataRow dwUI)
         {
-            string word = "查询完成";
             DataSet dsResult = new DataSet();
             DataSet dsTemp = new DataSet();
             try
@@ -707,7 +682,6 @@ namespace WPFExcelReport
         /// <returns></returns>
         public DataSet BuildWBBST1(DataRow dwUI)
         {
-            string word = "查询完成";
             DataSet dsResult = new DataSet();
             DataSet dsTemp = new DataSet();
             try
@@ -736,7 +710,6 @@ namespace WPFExcelReport
         /// <returns></returns>
         public DataSet BuildWBBST2(DataRow dwUI)
         {
-            string word = "查询完成";
             DataSet dsResult = new DataSet();
             DataSet dsTemp = new DataSet();
             try

@@ -133,21 +133,16 @@ namespace WPFExcelReport
         /// </summary>
         private void HideNullRows()
         {
-            int iRtCode;
-
             Int32 lngStartRow;
 
             Int32 lngStartCol;
             Int32 lngEndRow;
 
             Int32 lngEndCol;
-            Int32 lngResult;
 
             object vntCellValue;
             try
             {
-                iRtCode = 0;
-                lngResult = 1;
                 lngStartRow = 1;
                 vntCellValue = exAgent.GetCellValue(1, 1);
                 lngStartRow = 5;
@@ -162,8 +157,6 @@ namespace WPFExcelReport
                     vntCellValue = exAgent.GetRangeValue(i, i, lngStartCol, lngEndCol).Trim();
                     if ((string)vntCellValue == "0")
                     {
-                        lngResult++;
-
                         exAgent.HideRows(i, lngStartCol, i, lngEndCol);
                     }
                 }
