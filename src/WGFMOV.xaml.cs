@@ -223,9 +223,9 @@ namespace WPFExcelReport
             try
             {
 
-                ItemsControl abc;
-                abc = sender as ItemsControl;
-                ICollectionView collView = CollectionViewSource.GetDefaultView(abc.ItemsSource);
+                ItemsControl itemsControl;
+                itemsControl = sender as ItemsControl;
+                ICollectionView collView = CollectionViewSource.GetDefaultView(itemsControl.ItemsSource);
 
                 if (e.AddedItems.Count > 0)
                 {

@@ -219,9 +219,9 @@ namespace WPFExcelReport
                             // The grouping key is factory, article, batch and finish. COLORDES is
                             // not part of the key, so a group keeps the colour text of its first
                             // row.
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> matchingGroups = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
-                            foreach (var wgsum1 in QxyAddress)
+                            foreach (var wgsum1 in matchingGroups)
                             {
                                 wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;
@@ -354,9 +354,9 @@ namespace WPFExcelReport
                             double Z_WBEWMTR = Convert.ToDouble(dwWBBEW["WBEWMTR"].ToString());
 
 
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> matchingGroups = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
-                            foreach (var wgsum1 in QxyAddress)
+                            foreach (var wgsum1 in matchingGroups)
                             {
                                 wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;
@@ -497,9 +497,9 @@ namespace WPFExcelReport
                             double Z_WBEWMTR = Convert.ToDouble(dwWBBEW["WBEWMTR"].ToString());
 
 
-                            IEnumerable<WGSummary> QxyAddress = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
+                            IEnumerable<WGSummary> matchingGroups = ListWGSummary.Where(item => item.FACTORY == Z_FACTORY && item.ARTICLE == Z_ARTICLE&& item.WBBDPART == Z_WBBDPART && item.WBEWBESCHICH == Z_WBEWBESCHICH);
                             wgsum = null;
-                            foreach (var wgsum1 in QxyAddress)
+                            foreach (var wgsum1 in matchingGroups)
                             {
                                 wgsum = wgsum1;
                                 wgsum.PCNUM += Z_PCNUM;

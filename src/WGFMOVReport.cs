@@ -71,7 +71,7 @@ namespace WPFExcelReport
         /// the fill is skipped.
         /// </summary>
         public void FillInExcelData(ArrayList columns,
-                                           DataSet setSoruce,
+                                           DataSet setSource,
                                            int xStart = 2,
                                            int yStart = 1
                                                  )
@@ -80,7 +80,7 @@ namespace WPFExcelReport
             {
                 int i = xStart;
                 int j = yStart;
-                DataTable tbl = setSoruce.Tables["WGFSUM"];
+                DataTable tbl = setSource.Tables["WGFSUM"];
                 foreach (DataRow row in tbl.Rows)
                 {
 
@@ -101,7 +101,7 @@ namespace WPFExcelReport
                 // The detail block begins at column 1 even though the summary honours the yStart
                 // passed in.
                 yStart = 1;
-                tbl = setSoruce.Tables["WBBEW"];
+                tbl = setSource.Tables["WBBEW"];
                 foreach (DataRow row in tbl.Rows)
                 {
                     j = yStart;
