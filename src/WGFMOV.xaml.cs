@@ -17,7 +17,6 @@ using System.ComponentModel;
 
 
 using Labs.Filtering;
-using System.Diagnostics;
 using ExcelX.ExcelLib;
 
 
